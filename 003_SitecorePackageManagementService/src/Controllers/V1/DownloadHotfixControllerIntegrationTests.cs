@@ -3,7 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Sitecore.PackageManagementService.IntegrationTests.Helpers.RoutesBuildHelper.V1;
+using static Sitecore.PackageManagementService.IntegrationTests.Helpers.RoutesBuildHelper.V1;
 using Sitecore.PackageManagementService.Web;
 using Microsoft.Owin.Testing;
 using Xunit;

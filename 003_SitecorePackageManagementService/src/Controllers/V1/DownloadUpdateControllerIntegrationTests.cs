@@ -9,7 +9,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
 
   using Microsoft.Owin.Testing;
   using Newtonsoft.Json;
-  using Sitecore.PackageManagementService.IntegrationTests.Helpers.RoutesBuildHelper.V1;
+  using static Sitecore.PackageManagementService.IntegrationTests.Helpers.RoutesBuildHelper.V1;
   using Sitecore.PackageManagementService.Web;
   using Sitecore.PackageManagementService.Web.Models;
 

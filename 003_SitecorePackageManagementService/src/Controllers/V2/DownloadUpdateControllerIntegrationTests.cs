@@ -2,7 +2,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.Owin.Testing;
-using Sitecore.PackageManagementService.IntegrationTests.Helpers.RoutesBuildHelper.V2;
+using static Sitecore.PackageManagementService.IntegrationTests.Helpers.RoutesBuildHelper.V2;
 using Sitecore.PackageManagementService.Web;
 using Xunit;
 

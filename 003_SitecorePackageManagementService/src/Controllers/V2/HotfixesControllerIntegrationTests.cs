@@ -7,7 +7,7 @@ using FluentAssertions;
 using NSubstitute;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using Sitecore.PackageManagementService.IntegrationTests.Helpers.RoutesBuildHelper.V2;
+using static Sitecore.PackageManagementService.IntegrationTests.Helpers.RoutesBuildHelper.V2;
 using Sitecore.PackageManagementService.Web;
 using Sitecore.PackageManagementService.Web.Models;
 using Microsoft.Owin.Testing;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Sitecore.PackageManagementService.IntegrationTests.Helpers.RoutesBuildHelper.V2;
+using static Sitecore.PackageManagementService.IntegrationTests.Helpers.RoutesBuildHelper.V2;
 using Sitecore.PackageManagementService.Web;
 using Sitecore.PackageManagementService.Web.Models;
 using Microsoft.Owin.Testing;

@@ -1,0 +1,7 @@
+namespace Sitecore.PackageManagementService.Abstractions.IO
+{
+    public interface IFileInfoFactory
+    {
+        FileInfoBase FromFileName(string fileName);
+    }
+}

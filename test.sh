@@ -1,0 +1,16 @@
+#!/usr/bin/env bash
+# Builds every project and runs all tests under Mono; closes with "N passed, N failed".
+cd "$(dirname "$0")" || exit 1
+dotnet build BackEnd.slnx || exit 1
+
+log=$(mktemp)
+packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
+mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+  003_SitecorePackageManagementService/src/bin/Debug/net48/IntegrationTests.dll | tee "$log"
+status=${PIPESTATUS[0]}
+
+# Sums the runner's "Total: N, Errors: N, Failed: N, Skipped: N" lines, one per test assembly.
+grep -E '^ +[^ ]+ +Total: ' "$log" | sed -E 's/.*Total: ([0-9]+), Errors: ([0-9]+), Failed: ([0-9]+), Skipped: ([0-9]+).*/\1 \2 \3 \4/' |
+  awk '{ t += $1; f += $2 + $3; s += $4 } END { printf "%d passed, %d failed\n", t - f - s, f }'
+rm -f "$log"
+exit "$status"
