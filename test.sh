@@ -13,13 +13,14 @@ for _ in $(seq 100); do (echo > /dev/tcp/127.0.0.1/10000) 2>/dev/null && break; 
 log=$(mktemp)
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+  001_FluentAssertionsAssertMultiple/tests/bin/Debug/net48/AssertMultiple.Tests.dll \
   003_SitecorePackageManagementService/src/bin/Debug/net48/IntegrationTests.dll | tee "$log"
 status=${PIPESTATUS[0]}
 kill "$azurite"
 rm -rf "$blobs"
 
 # Sums the runner's "Total: N, Errors: N, Failed: N, Skipped: N" lines, one per test assembly.
-grep -E '^ +[^ ]+ +Total: ' "$log" | sed -E 's/.*Total: ([0-9]+), Errors: ([0-9]+), Failed: ([0-9]+), Skipped: ([0-9]+).*/\1 \2 \3 \4/' |
+grep -E '^ +[^ ]+ +Total: ' "$log" | sed -E 's/.*Total: +([0-9]+), Errors: +([0-9]+), Failed: +([0-9]+), Skipped: +([0-9]+).*/\1 \2 \3 \4/' |
   awk '{ t += $1; f += $2 + $3; s += $4 } END { printf "%d passed, %d failed\n", t - f - s, f }'
 rm -f "$log"
 exit "$status"
