@@ -26,22 +26,13 @@ namespace Sitecore.PackageManagementService.IntegrationTests.AzureStorageProvide
     public async Task ReadsHotfixesUploadedToBlobStorage()
     {
       // Blob names are lower-case, as AzureStoragePathFactory builds them.
-      var container = CloudStorageAccount.Parse(AzuriteConnectionString).CreateCloudBlobClient().GetContainerReference("hotfixes");
-      await container.CreateIfNotExistsAsync();
       foreach (var version in new[] { "3.0.0.1", "3.0.0.2" })
       {
-        await container.GetBlockBlobReference($"packages/exm/3.0.0/{version}/package.zip").UploadTextAsync($"EXM {version} package");
-        await container.GetBlockBlobReference($"packages/exm/3.0.0/{version}/metadata.json").UploadTextAsync($"{{\"Properties\":{{\"Description\":\"EXM {version}\"}}}}");
+        await UploadAsync($"packages/exm/3.0.0/{version}/package.zip", $"EXM {version} package");
+        await UploadAsync($"packages/exm/3.0.0/{version}/metadata.json", $"{{\"Properties\":{{\"Description\":\"EXM {version}\"}}}}");
       }
 
-      var serviceWrapper = Substitute.For<ServiceWrapper>();
-      serviceWrapper.HotfixesRoot.Returns("hotfixes/Packages");
-      serviceWrapper.PackageFileName.Returns("package.zip");
-      serviceWrapper.MetadataFileName.Returns("metadata.json");
-      var connectionStringFactory = Substitute.For<ConnectionStringFactory>();
-      connectionStringFactory.GetConnectionString(AzureBlobRepository.AzureStorageConnectionStringName).Returns(AzuriteConnectionString);
-      var pathFactory = new AzureStoragePathFactory(serviceWrapper);
-      var repository = new AzureBlobRepository(connectionStringFactory, pathFactory, new AzureBlobPackageInfoFactory(serviceWrapper, pathFactory));
+      var repository = CreateRepository();
       var sourceVersion = SitecoreVersionInfo.Parse("3.0.0");
 
       var hotfixes = await repository.GetHotfixesAsync("EXM", sourceVersion);
@@ -57,6 +48,43 @@ namespace Sitecore.PackageManagementService.IntegrationTests.AzureStorageProvide
 
       Func<Task> getMissingHotfix = () => repository.GetHotfixAsync("EXM", sourceVersion, PackageVersionInfo.Parse("3.0.0.9"));
       await getMissingHotfix.Should().ThrowAsync<PackageDataCorruptedException>();
+    }
+
+    [Fact]
+    public async Task GetHotfix_ThrowsWhenTheMetadataIsMissingOrBroken()
+    {
+      await UploadAsync("packages/fxm/1.0.0/1.0.0.1/package.zip", "FXM package");
+      await UploadAsync("packages/fxm/1.0.0/1.0.0.2/package.zip", "FXM package");
+      await UploadAsync("packages/fxm/1.0.0/1.0.0.2/metadata.json", "not JSON");
+
+      var repository = CreateRepository();
+      Func<string, Task> getHotfix = version => repository.GetHotfixAsync("FXM", SitecoreVersionInfo.Parse("1.0.0"), PackageVersionInfo.Parse(version));
+
+      await getHotfix.Awaiting(get => get("1.0.0.1")).Should().ThrowAsync<PackageDataCorruptedException>();
+      await getHotfix.Awaiting(get => get("1.0.0.2")).Should().ThrowAsync<MetadataBrokenException>();
+    }
+
+    private static async Task UploadAsync(string blobName, string content)
+    {
+      var container = CloudStorageAccount.Parse(AzuriteConnectionString).CreateCloudBlobClient().GetContainerReference("hotfixes");
+      await container.CreateIfNotExistsAsync();
+      await container.GetBlockBlobReference(blobName).UploadTextAsync(content);
+    }
+
+    /// <summary>
+    /// Made as Startup makes it, with settings that name the "hotfixes" container.
+    /// </summary>
+    private static AzureBlobRepository CreateRepository()
+    {
+      var serviceWrapper = Substitute.For<ServiceWrapper>();
+      serviceWrapper.HotfixesRoot.Returns("hotfixes/Packages");
+      serviceWrapper.PackageFileName.Returns("package.zip");
+      serviceWrapper.MetadataFileName.Returns("metadata.json");
+      var connectionStringFactory = Substitute.For<ConnectionStringFactory>();
+      connectionStringFactory.GetConnectionString(AzureBlobRepository.AzureStorageConnectionStringName).Returns(AzuriteConnectionString);
+      var pathFactory = new AzureStoragePathFactory(serviceWrapper);
+
+      return new AzureBlobRepository(connectionStringFactory, pathFactory, new AzureBlobPackageInfoFactory(serviceWrapper, pathFactory));
     }
   }
 }
