@@ -6,7 +6,7 @@ cd "$(dirname "$0")" || exit 1
 dotnet build BackEnd.slnx || exit 1
 
 blobs=$(mktemp -d)
-azurite-blob --blobHost 127.0.0.1 --blobPort 10000 --location "$blobs" --skipApiVersionCheck --silent &
+azurite-blob --blobHost 127.0.0.1 --blobPort 10000 --location "$blobs" --skipApiVersionCheck --silent --disableTelemetry &
 azurite=$!
 for _ in $(seq 100); do (echo > /dev/tcp/127.0.0.1/10000) 2>/dev/null && break; sleep 0.2; done
 
@@ -17,6 +17,7 @@ mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
   003_SitecorePackageManagementService/src/bin/Debug/net48/IntegrationTests.dll | tee "$log"
 status=${PIPESTATUS[0]}
 kill "$azurite"
+wait "$azurite"
 rm -rf "$blobs"
 
 # Sums the runner's "Total: N, Errors: N, Failed: N, Skipped: N" lines, one per test assembly.
