@@ -35,9 +35,9 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     {
       using (var server = TestServer.Create<Startup>())
       {
-        // This request goes through the update download route with a version that is absent from
+        // This request goes through the hotfix download route with a version that is absent from
         // the data.
-        var url = new DownloadUpdateRoute().GetDownloadPlatformPackageUrl("9.1.0", "13.1.1");
+        var url = new DownloadHotfixRoute().GetDownloadPlatformPackageUrl("9.1.0", "13.1.0.1");
 
         var result = await server.HttpClient.GetAsync(url);
 
