@@ -13,8 +13,8 @@ for _ in $(seq 100); do (echo > /dev/tcp/127.0.0.1/10000) 2>/dev/null && break; 
 log=$(mktemp)
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-  001_FluentAssertionsAssertMultiple/tests/bin/Debug/net48/AssertMultiple.Tests.dll \
-  003_SitecorePackageManagementService/src/bin/Debug/net48/IntegrationTests.dll | tee "$log"
+  FluentAssertions.AssertMultiple/tests/bin/Debug/net48/AssertMultiple.Tests.dll \
+  Sitecore.PackageManagementService/IntegrationTests/bin/Debug/net48/IntegrationTests.dll | tee "$log"
 status=${PIPESTATUS[0]}
 kill "$azurite"
 wait "$azurite"
