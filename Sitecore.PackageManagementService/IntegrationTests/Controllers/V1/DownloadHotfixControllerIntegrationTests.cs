@@ -31,7 +31,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task DownloadPlatformHotfix_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task DownloadPlatformHotfix_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -60,7 +60,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task DownloadModuleHotfix_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task DownloadModuleHotfix_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {

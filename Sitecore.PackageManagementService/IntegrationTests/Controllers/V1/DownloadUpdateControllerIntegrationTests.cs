@@ -33,12 +33,11 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task DownloadPlatformUpdate_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task DownloadPlatformUpdate_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
-        // A target version outside the service's data must produce 404; the method name still says
-        // 400, so go by the assertion.
+        // A target version outside the service's data must produce 404.
         var url = new DownloadUpdateRoute().GetDownloadPlatformPackageUrl("9.1.0", "13.1.1");
 
         var response = await server.HttpClient.GetAsync(url);
@@ -63,7 +62,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task DownloadModuleUpdate_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task DownloadModuleUpdate_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {

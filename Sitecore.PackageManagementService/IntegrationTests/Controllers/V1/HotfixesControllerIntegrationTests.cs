@@ -36,7 +36,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task GetLatestPlatformHotfix_PackageDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetLatestPlatformHotfix_PackageDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -98,7 +98,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task GetPlatformHotfix_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetPlatformHotfix_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -129,7 +129,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task GetLatestModuleHotfix_PackageDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetLatestModuleHotfix_PackageDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -187,7 +187,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task GetsModuleHotfix_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetModuleHotfix_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {

@@ -34,7 +34,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task GetLatestPlatformUpdate_PackageDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetLatestPlatformUpdate_PackageDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -95,7 +95,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task GetsPlatformUpdate_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetPlatformUpdate_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -128,7 +128,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task GetLatestModuleUpdate_PackageDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetLatestModuleUpdate_PackageDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -188,7 +188,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
     }
 
     [Fact]
-    public async Task GetModuleUpdate_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetModuleUpdate_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {

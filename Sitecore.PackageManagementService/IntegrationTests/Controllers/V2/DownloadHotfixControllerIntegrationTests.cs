@@ -31,7 +31,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     [Theory]
     [InlineData("Platform")]
     [InlineData("Management")]
-    public async Task DownloadPlatformHotfixApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus400(string platformGroupName)
+    public async Task DownloadPlatformHotfixApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus404(string platformGroupName)
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -57,7 +57,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     }
 
     [Fact]
-    public async Task DownloadModuleHotfixApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task DownloadModuleHotfixApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {

@@ -28,12 +28,11 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     [Theory]
     [InlineData("Platform")]
     [InlineData("Management")]
-    public async Task DownloadPlatformUpdateApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus400(string platformGroupName)
+    public async Task DownloadPlatformUpdateApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus404(string platformGroupName)
     {
       using (var server = TestServer.Create<Startup>())
       {
-        // Target 13.1.1 is chosen to be absent; the expected status is 404 whatever the method
-        // name says.
+        // Target 13.1.1 is chosen to be absent, so the expected status is 404.
         var url = new DownloadUpdateRoute().GetDownloadPlatformPackageUrl("9.1.0", platformGroupName, "13.1.1");
         var response = await server.HttpClient.GetAsync(url);
         Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
@@ -57,7 +56,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     }
 
     [Fact]
-    public async Task DownloadModuleUpdateApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task DownloadModuleUpdateApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = Microsoft.Owin.Testing.TestServer.Create<Startup>())
       {

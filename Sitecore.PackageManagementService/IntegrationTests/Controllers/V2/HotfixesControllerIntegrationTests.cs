@@ -52,7 +52,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     [Theory]
     [InlineData("Platform")]
     [InlineData("Management")]
-    public async Task GetLatestPlatformHotfix_PackageDoesNotExist_ReturnsHttpStatus400(string platformGroupName)
+    public async Task GetLatestPlatformHotfixApiVersion2_PackageDoesNotExist_ReturnsHttpStatus404(string platformGroupName)
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -133,7 +133,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     [Theory]
     [InlineData("Platform")]
     [InlineData("Management")]
-    public async Task GetPlatformHotfixApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus400(string platformGroupName)
+    public async Task GetPlatformHotfixApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus404(string platformGroupName)
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -165,7 +165,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     }
 
     [Fact]
-    public async Task GetLatestModuleHotfixApiVersion2_PackageDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetLatestModuleHotfixApiVersion2_PackageDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -225,7 +225,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     }
 
     [Fact]
-    public async Task GetsModuleHotfixApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetModuleHotfixApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {

@@ -41,7 +41,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     [Theory]
     [InlineData("Platform")]
     [InlineData("Management")]
-    public async Task GetLatestPlatformUpdateApiVersion2_PackageDoesNotExist_ReturnsHttpStatus400(string platformGroupName)
+    public async Task GetLatestPlatformUpdateApiVersion2_PackageDoesNotExist_ReturnsHttpStatus404(string platformGroupName)
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -112,7 +112,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     [Theory]
     [InlineData("Platform")]
     [InlineData("Management")]
-    public async Task GetsPlatformUpdateApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus400(string platformGroupName)
+    public async Task GetPlatformUpdateApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus404(string platformGroupName)
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -144,7 +144,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     }
 
     [Fact]
-    public async Task GetLatestModuleUpdateApiVersion2_PackageDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetLatestModuleUpdateApiVersion2_PackageDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
@@ -206,7 +206,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     }
 
     [Fact]
-    public async Task GetModuleUpdateApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus400()
+    public async Task GetModuleUpdateApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
       using (var server = TestServer.Create<Startup>())
       {
