@@ -31,7 +31,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
         var package = await response.Content.ReadAsAsync<Package>();
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Equal(package.Version, "9.1.0.2");
+        Assert.Equal("9.1.0.2", package.Version);
       }
     }
 
@@ -93,7 +93,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
         var package = await response.Content.ReadAsAsync<Package>();
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Equal(package.Version, "9.1.0.1");
+        Assert.Equal("9.1.0.1", package.Version);
       }
     }
 
@@ -124,7 +124,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
         var package = await response.Content.ReadAsAsync<Package>();
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Equal(package.Version, "3.0.0.2");
+        Assert.Equal("3.0.0.2", package.Version);
       }
     }
 
@@ -182,7 +182,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
         var package = await response.Content.ReadAsAsync<Package>();
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Equal(package.Version, "3.0.0.2");
+        Assert.Equal("3.0.0.2", package.Version);
       }
     }
 

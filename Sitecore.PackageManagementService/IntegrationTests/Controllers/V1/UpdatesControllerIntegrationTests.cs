@@ -29,7 +29,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         // Updates use three-part versions; the latest from 9.1.0 is expected to be 9.1.2, so 9.1.1
         // is not the newest.
-        Assert.Equal(package.Version, "9.1.2");
+        Assert.Equal("9.1.2", package.Version);
       }
     }
 
@@ -90,7 +90,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
         var package = await response.Content.ReadAsAsync<Package>();
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Equal(package.Version, "9.1.1");
+        Assert.Equal("9.1.1", package.Version);
       }
     }
 
@@ -123,7 +123,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         // The latest EXM update from 3.0.0 under platform 9.1.0 is expected to be 3.0.2.
-        Assert.Equal(package.Version, "3.0.2");
+        Assert.Equal("3.0.2", package.Version);
       }
     }
 
@@ -183,7 +183,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V1
         var package = await response.Content.ReadAsAsync<Package>();
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Equal(package.Version, "3.0.1");
+        Assert.Equal("3.0.1", package.Version);
       }
     }
 

@@ -160,7 +160,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
         Assert.Equal(HttpStatusCode.OK, result.StatusCode);
         // For EXM 3.0.0 the latest hotfix is expected to be 3.0.0.2. Adding a newer hotfix to the
         // data changes this expectation.
-        Assert.Equal(content.Version, "3.0.0.2");
+        Assert.Equal("3.0.0.2", content.Version);
       }
     }
 
@@ -220,7 +220,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
         var content = await result.Content.ReadAsAsync<Package>();
 
         Assert.Equal(HttpStatusCode.OK, result.StatusCode);
-        Assert.Equal(content.Version, "3.0.0.2");
+        Assert.Equal("3.0.0.2", content.Version);
       }
     }
 

@@ -34,7 +34,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
         Assert.Equal(HttpStatusCode.OK, result.StatusCode);
         // The latest update for 9.1.0 is expected to be 9.1.2. A newer 9.1.x entry in the data
         // would change this.
-        Assert.Equal(content.Version, "9.1.2");
+        Assert.Equal("9.1.2", content.Version);
       }
     }
 
@@ -105,7 +105,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
         var content = await result.Content.ReadAsAsync<Package>();
 
         Assert.Equal(HttpStatusCode.OK, result.StatusCode);
-        Assert.Equal(content.Version, "9.1.1");
+        Assert.Equal("9.1.1", content.Version);
       }
     }
 
@@ -139,7 +139,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
         var content = await result.Content.ReadAsAsync<Package>();
 
         Assert.Equal(HttpStatusCode.OK, result.StatusCode);
-        Assert.Equal(content.Version, "3.0.2");
+        Assert.Equal("3.0.2", content.Version);
       }
     }
 
