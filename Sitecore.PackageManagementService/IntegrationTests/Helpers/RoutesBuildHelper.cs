@@ -97,48 +97,48 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Helpers
                 private const string GetModuleUpdate = "{0}/modules/{1}/{2}/{3}";
                 private const string GetPlatformUpdate = "{0}/platforms/{1}";
 
-                public string GetLatestModuleUpdateUrl(string platfromVersion, string packageName, string packageSourceVersion)
+                public string GetLatestModuleUpdateUrl(string platformVersion, string packageName, string packageSourceVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
                     // For example, "9.0", "exm" and "3.5" give
                     // ".../api/updates/9.0/modules/exm/3.5/latest".
-                    s.Append(string.Format(GetLatestModuleUpdate, platfromVersion, packageName, packageSourceVersion));
+                    s.Append(string.Format(GetLatestModuleUpdate, platformVersion, packageName, packageSourceVersion));
                     return s.ToString();
                 }
 
-                public string GetLatestPlatformUpdateUrl(string platfromVersion)
+                public string GetLatestPlatformUpdateUrl(string platformVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
-                    s.Append(string.Format(GetLatestPlatformUpdate, platfromVersion));
+                    s.Append(string.Format(GetLatestPlatformUpdate, platformVersion));
                     return s.ToString();
                 }
 
-                public string GetPlatformUpdatesUrl(string platfromVersion)
+                public string GetPlatformUpdatesUrl(string platformVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
-                    s.Append(string.Format(GetPlatformUpdates, platfromVersion));
+                    s.Append(string.Format(GetPlatformUpdates, platformVersion));
                     return s.ToString();
                 }
 
-                public string GetModuleUpdatesUrl(string platfromVersion, string packageName, string packageSourceVersion)
+                public string GetModuleUpdatesUrl(string platformVersion, string packageName, string packageSourceVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
-                    s.Append(string.Format(GetModuleUpdates, platfromVersion, packageName, packageSourceVersion));
+                    s.Append(string.Format(GetModuleUpdates, platformVersion, packageName, packageSourceVersion));
                     return s.ToString();
                 }
 
-                public string GetPlatformUpdateUrl(string platfromVersion, string packageVersion)
+                public string GetPlatformUpdateUrl(string platformVersion, string packageVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
-                    s.Append(string.Format(GetPlatformUpdate, platfromVersion, packageVersion));
+                    s.Append(string.Format(GetPlatformUpdate, platformVersion, packageVersion));
                     return s.ToString();
                 }
 
-                public string GetModuleUpdateUrl(string platfromVersion, string packageName,
+                public string GetModuleUpdateUrl(string platformVersion, string packageName,
                     string packageSourceVersion, string packageVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
-                    s.Append(string.Format(GetModuleUpdate, platfromVersion, packageName, packageSourceVersion, packageVersion));
+                    s.Append(string.Format(GetModuleUpdate, platformVersion, packageName, packageSourceVersion, packageVersion));
                     return s.ToString();
                 }
             }
@@ -153,17 +153,17 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Helpers
                 private const string DownloadModulePackage = "{0}/modules/{1}/{2}/{3}";
                 private const string DownloadPlatformPackage = "{0}/platforms/{1}";
 
-                public string GetDownloadModulePackageUrl(string platfromVersion, string packageName, string packageSourceVersion, string packageVersion)
+                public string GetDownloadModulePackageUrl(string platformVersion, string packageName, string packageSourceVersion, string packageVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
-                    s.Append(string.Format(DownloadModulePackage, platfromVersion, packageName, packageSourceVersion, packageVersion));
+                    s.Append(string.Format(DownloadModulePackage, platformVersion, packageName, packageSourceVersion, packageVersion));
                     return s.ToString();
                 }
 
-                public string GetDownloadPlatformPackageUrl(string platfromVersion, string packageVersion)
+                public string GetDownloadPlatformPackageUrl(string platformVersion, string packageVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
-                    s.Append(string.Format(DownloadPlatformPackage, platfromVersion, packageVersion));
+                    s.Append(string.Format(DownloadPlatformPackage, platformVersion, packageVersion));
                     return s.ToString();
                 }
             }
@@ -185,10 +185,10 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Helpers
                     return s.ToString();
                 }
 
-                public string GetDownloadPlatformPackageUrl(string platfromVersion, string packageVersion)
+                public string GetDownloadPlatformPackageUrl(string platformVersion, string packageVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
-                    s.Append(string.Format(DownloadPlatformPackage, platfromVersion, packageVersion));
+                    s.Append(string.Format(DownloadPlatformPackage, platformVersion, packageVersion));
                     return s.ToString();
                 }
             }
@@ -280,13 +280,13 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Helpers
                 private const string GetModuleUpdate = "{0}/modules/{1}/{2}/{3}{4}";
                 private const string GetPlatformUpdate = "{0}/{1}/{2}{3}";
 
-                public string GetLatestModuleUpdateUrl(string platfromVersion, string packageName,
+                public string GetLatestModuleUpdateUrl(string platformVersion, string packageName,
                     string packageSourceVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
                     // For example, "9.0", "exm" and "3.5" give
                     // ".../api/updates/9.0/modules/exm/3.5/latest?api-version=2.0".
-                    s.Append(string.Format(GetLatestModuleUpdate, platfromVersion, packageName, packageSourceVersion, ServiceVersionQueryString));
+                    s.Append(string.Format(GetLatestModuleUpdate, platformVersion, packageName, packageSourceVersion, ServiceVersionQueryString));
                     return s.ToString();
                 }
 
@@ -310,11 +310,11 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Helpers
                     return s.ToString();
                 }
 
-                public string GetModuleUpdatesUrl(string platfromVersion, string packageName,
+                public string GetModuleUpdatesUrl(string platformVersion, string packageName,
                     string packageSourceVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
-                    s.Append(string.Format(GetModuleUpdates, platfromVersion, packageName, packageSourceVersion, ServiceVersionQueryString));
+                    s.Append(string.Format(GetModuleUpdates, platformVersion, packageName, packageSourceVersion, ServiceVersionQueryString));
                     return s.ToString();
                 }
 
@@ -327,11 +327,11 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Helpers
                     return s.ToString();
                 }
 
-                public string GetModuleUpdateUrl(string platfromVersion, string packageName,
+                public string GetModuleUpdateUrl(string platformVersion, string packageName,
                     string packageSourceVersion, string packageVersion)
                 {
                     StringBuilder s = new StringBuilder(ServiceUrl + RoutePrefix);
-                    s.Append(string.Format(GetModuleUpdate, platfromVersion, packageName, packageSourceVersion, packageVersion, ServiceVersionQueryString));
+                    s.Append(string.Format(GetModuleUpdate, platformVersion, packageName, packageSourceVersion, packageVersion, ServiceVersionQueryString));
                     return s.ToString();
                 }
             }
