@@ -78,7 +78,7 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Packages
                 throw new PackageDataCorruptedException(FormattableString.Invariant($"Metadata for {packageType} for {productName} {packageVersion} not found"));
             }
 
-            var result = new AzureBlobPackageInfo
+            return new AzureBlobPackageInfo
             {
                 PackageUpdateBlobPrefix = packageUpdateBlockBlob.Name,
                 PackageMetaBlobPrefix = packageMetaBlockBlob.Name,
@@ -88,8 +88,6 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Packages
                 Size = packageUpdateBlockBlob.Properties.Length,
                 MetaInfo = await GetMetaInfoAsync(packageMetaBlockBlob).ConfigureAwait(false),
             };
-
-            return result;
         }
 
         protected virtual async Task<PackageMetaInfo> GetMetaInfoAsync(CloudBlockBlob metaBlockBlob)
@@ -103,9 +101,7 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Packages
                     var metaContent = sr.ReadToEnd();
 
                     // Empty content deserializes to null rather than throwing.
-                    var metaInfo = JsonConvert.DeserializeObject<PackageMetaInfo>(metaContent);
-
-                    return metaInfo;
+                    return JsonConvert.DeserializeObject<PackageMetaInfo>(metaContent);
                 }
             }
             catch (JsonReaderException)

@@ -83,9 +83,7 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Repositories
             if (!isFileExists)
                 throw new FileNotFoundException("PackageUpdateBlobPrefix");
 
-            var stream = await blockBlobReference.OpenReadAsync().ConfigureAwait(false);
-
-            return stream;
+            return await blockBlobReference.OpenReadAsync().ConfigureAwait(false);
         }
 
         public override async Task<PackageInfo> GetHotfixAsync(string productName, SitecoreVersionInfo sourceVersion,
@@ -107,9 +105,7 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Repositories
             // as a PackageVersionInfo.
             var lastSegmentOfPrefix = _pathFactory.ExtractLastSegmentFromPrefix(directory.Prefix);
 
-            var result = await _packageFactory.GetPackageInfoAsync(packages, "hotfix", productName, lastSegmentOfPrefix);
-
-            return result;
+            return await _packageFactory.GetPackageInfoAsync(packages, "hotfix", productName, lastSegmentOfPrefix);
         }
 
         public override async Task<IEnumerable<PackageInfo>> GetHotfixesAsync(string productName, SitecoreVersionInfo sourceVersion)
@@ -125,9 +121,7 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Repositories
             // directly under this prefix breaks the cast in GetSubDirectories.
             var directories = GetSubDirectories(directory);
 
-            var packageInfos = await GetPackagesFromDirectoriesAsync(directories, "hotfix", productName).ConfigureAwait(false);
-
-            return packageInfos;
+            return await GetPackagesFromDirectoriesAsync(directories, "hotfix", productName).ConfigureAwait(false);
         }
 
         public override async Task<IEnumerable<PackageInfo>> GetUpdatesPlatformAsync(string platformGroupName, SitecoreVersionInfo sourcePlatformVersion)
@@ -143,9 +137,7 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Repositories
             var directory = GetContainer("update").GetDirectoryReference(updatesPlatformPrefix);
             var directories = GetSubDirectories(directory);
 
-            var packageInfos = await GetPackagesFromDirectoriesAsync(directories, "update", platformGroupName).ConfigureAwait(false);
-
-            return packageInfos;
+            return await GetPackagesFromDirectoriesAsync(directories, "update", platformGroupName).ConfigureAwait(false);
         }
 
         public override async Task<PackageInfo> GetUpdateModuleAsync(string moduleName, SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo sourceModuleVersion,
@@ -166,17 +158,13 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Repositories
 
             // Unlike the hotfix lookup, the version here comes from the argument rather than from
             // the directory prefix.
-            var result = await _packageFactory.GetPackageInfoAsync(packages, "update", moduleName, packageVersion.ToString()).ConfigureAwait(false);
-
-            return result;
+            return await _packageFactory.GetPackageInfoAsync(packages, "update", moduleName, packageVersion.ToString()).ConfigureAwait(false);
         }
 
         public override async Task<PackageInfo> GetUpdatePlatformAsync(SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo packageVersion)
         {
             // "platform" is the default group name for platform updates.
-            var result = await GetUpdatePlatformAsync("platform", sourcePlatformVersion, packageVersion).ConfigureAwait(false);
-
-            return result;
+            return await GetUpdatePlatformAsync("platform", sourcePlatformVersion, packageVersion).ConfigureAwait(false);
         }
 
         public override async Task<PackageInfo> GetUpdatePlatformAsync(string platformGroupName, SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo packageVersion)
@@ -192,9 +180,7 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Repositories
             var directory = GetContainer("update").GetDirectoryReference(updatesPlatformPrefix);
             var files = GetBlobsFromDirectory(directory);
 
-            var result = await _packageFactory.GetPackageInfoAsync(files, "update", platformGroupName, packageVersion.ToString()).ConfigureAwait(false);
-
-            return result;
+            return await _packageFactory.GetPackageInfoAsync(files, "update", platformGroupName, packageVersion.ToString()).ConfigureAwait(false);
         }
 
         public override async Task<IEnumerable<PackageInfo>> GetUpdatesModuleAsync(string moduleName, SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo sourceModuleInfo)
@@ -210,16 +196,12 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Repositories
             var directory = GetContainer("update").GetDirectoryReference(updatesModulePrefix);
             var directories = GetSubDirectories(directory);
 
-            var result = await GetPackagesFromDirectoriesAsync(directories, "update", moduleName).ConfigureAwait(false);
-
-            return result;
+            return await GetPackagesFromDirectoriesAsync(directories, "update", moduleName).ConfigureAwait(false);
         }
 
         public override async Task<IEnumerable<PackageInfo>> GetUpdatesPlatformAsync(SitecoreVersionInfo sourcePlatformVersion)
         {
-            var result = await GetUpdatesPlatformAsync("platform", sourcePlatformVersion).ConfigureAwait(false);
-
-            return result;
+            return await GetUpdatesPlatformAsync("platform", sourcePlatformVersion).ConfigureAwait(false);
         }
 
         protected virtual async Task<IEnumerable<PackageInfo>> GetPackagesFromDirectoriesAsync(IEnumerable<CloudBlobDirectory> directories, string packageType, string productName)
@@ -233,9 +215,7 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Repositories
                 var files = GetBlobsFromDirectory(directory);
                 var lastSegmentOfPrefix = _pathFactory.ExtractLastSegmentFromPrefix(directory.Prefix);
 
-                PackageInfo packageInfo = await _packageFactory.GetPackageInfoAsync(files, packageType, productName, lastSegmentOfPrefix).ConfigureAwait(false);
-                
-                packageInfos.Add(packageInfo);
+                packageInfos.Add(await _packageFactory.GetPackageInfoAsync(files, packageType, productName, lastSegmentOfPrefix).ConfigureAwait(false));
             }
 
             return packageInfos;
