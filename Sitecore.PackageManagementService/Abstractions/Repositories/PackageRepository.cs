@@ -32,7 +32,7 @@ namespace Sitecore.PackageManagementService.Abstractions.Repositories
         /// </summary>
         public abstract Task<PackageInfo> GetUpdatePlatformAsync(SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo packageVersion);
 
-        public abstract Task<IEnumerable<PackageInfo>> GetUpdatesModuleAsync(string moduleName, SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo sourceModuleInfo);
+        public abstract Task<IEnumerable<PackageInfo>> GetUpdatesModuleAsync(string moduleName, SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo sourceModuleVersion);
 
         public abstract Task<PackageInfo> GetUpdateModuleAsync(string moduleName, SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo sourceModuleVersion, SitecoreVersionInfo packageVersion);
     }

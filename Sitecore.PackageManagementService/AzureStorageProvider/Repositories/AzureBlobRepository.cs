@@ -183,16 +183,16 @@ namespace Sitecore.PackageManagementService.AzureStorageProvider.Repositories
             return await _packageFactory.GetPackageInfoAsync(files, "update", platformGroupName, packageVersion.ToString()).ConfigureAwait(false);
         }
 
-        public override async Task<IEnumerable<PackageInfo>> GetUpdatesModuleAsync(string moduleName, SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo sourceModuleInfo)
+        public override async Task<IEnumerable<PackageInfo>> GetUpdatesModuleAsync(string moduleName, SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo sourceModuleVersion)
         {
             if (string.IsNullOrWhiteSpace(moduleName))
                 throw new ArgumentNullException(nameof(moduleName));
             if (sourcePlatformVersion == null)
                 throw new ArgumentNullException(nameof(sourcePlatformVersion));
-            if (sourceModuleInfo == null)
-                throw new ArgumentNullException(nameof(sourceModuleInfo));
+            if (sourceModuleVersion == null)
+                throw new ArgumentNullException(nameof(sourceModuleVersion));
 
-            var updatesModulePrefix = _pathFactory.CreateUpdatesContainerPath(sourcePlatformVersion.ToString(), moduleName, sourceModuleInfo.ToString());
+            var updatesModulePrefix = _pathFactory.CreateUpdatesContainerPath(sourcePlatformVersion.ToString(), moduleName, sourceModuleVersion.ToString());
             var directory = GetContainer("update").GetDirectoryReference(updatesModulePrefix);
             var directories = GetSubDirectories(directory);
 

@@ -126,16 +126,16 @@ namespace Sitecore.PackageManagementService.FileSystemProvider.Repositories
             return Task.FromResult(GetPackageInfo(updatesPlatformPath, "update", platformGroupName, packageVersion.ToString()));
         }
 
-        public override Task<IEnumerable<PackageInfo>> GetUpdatesModuleAsync(string moduleName, SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo sourceModuleInfo)
+        public override Task<IEnumerable<PackageInfo>> GetUpdatesModuleAsync(string moduleName, SitecoreVersionInfo sourcePlatformVersion, SitecoreVersionInfo sourceModuleVersion)
         {
             if (string.IsNullOrWhiteSpace(moduleName))
                 throw new ArgumentNullException(nameof(moduleName));
             if (sourcePlatformVersion == null)
                 throw new ArgumentNullException(nameof(sourcePlatformVersion));
-            if (sourceModuleInfo == null)
-                throw new ArgumentNullException(nameof(sourceModuleInfo));
+            if (sourceModuleVersion == null)
+                throw new ArgumentNullException(nameof(sourceModuleVersion));
 
-            var updatesModulePath = _fileSystem.Path.Combine(_serviceWrapper.UpdatesRoot, sourcePlatformVersion.ToString(), moduleName, sourceModuleInfo.ToString());
+            var updatesModulePath = _fileSystem.Path.Combine(_serviceWrapper.UpdatesRoot, sourcePlatformVersion.ToString(), moduleName, sourceModuleVersion.ToString());
 
             return Task.FromResult(GetPackageInfos(updatesModulePath, "update", moduleName));
         }
