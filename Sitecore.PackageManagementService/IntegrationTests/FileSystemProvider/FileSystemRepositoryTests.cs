@@ -209,17 +209,17 @@ namespace Sitecore.PackageManagementService.IntegrationTests.FileSystemProvider
       // Hotfix layout: product\source version\hotfix version. Several versions sit beside each
       // other so a lookup has to pick the exact folder, not the first match.
       var res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_hotfixesRoot, "platform", "9.0.0", "9.0.0.1"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_hotfixesRoot, "platform", "9.0.0", "9.0.0.2"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_hotfixesRoot, "platform", "9.0.1", "9.0.0.2"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_hotfixesRoot, "platform", "9.0.1", "9.0.1.1"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_hotfixesRoot, "FXM", "1.2.3", "1.2.3.1"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_hotfixesRoot, "FXM", "1.2.3", "1.2.3.2"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
 
       // Update layout differs: source version\product\target version, with modules nested one
       // level deeper by module version, e.g. 9.0.0\FXM\1.2.3\1.2.4.
@@ -230,19 +230,19 @@ namespace Sitecore.PackageManagementService.IntegrationTests.FileSystemProvider
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_updatesRoot, "9.0.0", "FXM", "1.2.3", "1.2.4"), _packageName, _metaName, 1024);
       streamCreatedList.AddRange(new[] { res.Item1, res.Item2 });
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_updatesRoot, "9.0.0", "FXM", "1.2.3", "1.2.5"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_updatesRoot, "9.0.0", "FXM", "1.2.4", "1.2.5"), _packageName, _metaName, 1024);
       streamCreatedList.AddRange(new[] { res.Item1, res.Item2 });
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_updatesRoot, "9.0.1", "platform", "9.0.2"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_updatesRoot, "9.0.1", "platform", "9.0.1"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_updatesRoot, "9.0.1", "FXM", "1.2.5", "1.2.6"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_updatesRoot, "9.0.1", "FXM", "1.2.5", "1.2.7"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
       res = CreateFakeFiles(fsMocked, fsMocked.Path.Combine(_updatesRoot, "9.0.1", "FXM", "1.2.6", "1.2.7"), _packageName, _metaName, 1024);
-      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dipose
+      streamCreatedList.AddRange(new[] { res.Item1, res.Item2 }); // Saving stream for future dispose
 
       // Assigned only after all folders are registered, so the caller gets every stream to
       // dispose.

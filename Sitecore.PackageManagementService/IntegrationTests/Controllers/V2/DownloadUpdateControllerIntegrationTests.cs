@@ -42,7 +42,7 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     [Fact]
     public async Task DownloadModuleUpdateApiVersion2_PackagesExist_ReturnsHttpStatus200()
     {
-      using (var server = Microsoft.Owin.Testing.TestServer.Create<Startup>())
+      using (var server = TestServer.Create<Startup>())
       {
         // Module update route takes platform version, module, module source version, target
         // version.
@@ -58,11 +58,11 @@ namespace Sitecore.PackageManagementService.IntegrationTests.Controllers.V2
     [Fact]
     public async Task DownloadModuleUpdateApiVersion2_PackagesDoesNotExist_ReturnsHttpStatus404()
     {
-      using (var server = Microsoft.Owin.Testing.TestServer.Create<Startup>())
+      using (var server = TestServer.Create<Startup>())
       {
         // Only the platform version changes from the success case, so 404 here shows the lookup is
         // scoped by platform version too.
-        var url = new  DownloadUpdateRoute().GetDownloadModulePackageUrl("12.1.0", "EXM", "3.0.0", "3.0.1");
+        var url = new DownloadUpdateRoute().GetDownloadModulePackageUrl("12.1.0", "EXM", "3.0.0", "3.0.1");
         var result = await server.HttpClient.GetAsync(url);
         var data = await result.Content.ReadAsStringAsync();
 
